@@ -646,7 +646,9 @@ namespace NhMainConfig
                 bool supported = false;
                 foreach (WaveFormatExtensible wfx in KNOWN_AUDIO_FORMAT)
                 {
-                    WAVEFORMATEXTENSIBLE nativeStruct = (WAVEFORMATEXTENSIBLE)Marshal.PtrToStructure(WaveFormatExtensible.MarshalToPtr(wfx), typeof(WAVEFORMATEXTENSIBLE));
+                    IntPtr formatPtr = WaveFormatExtensible.MarshalToPtr(wfx);
+                    WAVEFORMATEXTENSIBLE nativeStruct = (WAVEFORMATEXTENSIBLE)Marshal.PtrToStructure(formatPtr, typeof(WAVEFORMATEXTENSIBLE));
+                    Marshal.FreeHGlobal(formatPtr);
 
                     supported = false;
 

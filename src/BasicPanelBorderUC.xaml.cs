@@ -47,7 +47,8 @@ namespace NhMainConfig
 		private void ReverbListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
 			Reverb grid = (Reverb)ReverbListBox.SelectedItem;
-			grid.Load();
+			if (grid != null)
+				grid.Load();
 		}
 
 		public void SetMMdeviceID(string MMDeviceID)

@@ -182,7 +182,7 @@ namespace NhMainConfig
 
         /// <summary>
         /// Returns true on an exact known-colour match. Otherwise it compares hues in degrees (0 to
-        /// 360 from GetHue) and returns true when the named hue minus the jack hue is below 25.
+        /// 360 from GetHue) and returns true when the named hue and the jack hue differ by less than 25.
         /// </summary>
         public bool IsTheSameColor(Color color, KnownColor knownColor)
         {
@@ -191,7 +191,7 @@ namespace NhMainConfig
             if (color.IsKnownColor && (color.ToKnownColor() == knownColor))
                 return true;
 
-            float num1 = namedColor.GetHue() - color.GetHue();
+            float num1 = System.Math.Abs(namedColor.GetHue() - color.GetHue());
 
             if (num1 < 25)
                 return true;
@@ -203,6 +203,8 @@ namespace NhMainConfig
         private void SwapChannelListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             AudioJackDevice item = (AudioJackDevice)SwapChannelListBox.SelectedItem;
+            if (item == null)
+                return;
 
             NahimicSettingsBaseControl.UseNahimicSettings();
 

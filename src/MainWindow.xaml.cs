@@ -49,7 +49,10 @@ namespace NhMainConfig
         {
             AudioDevice device = (AudioDevice)DeviceListBox.SelectedItem;
             DevicePanel.DataContext = device;
-            BasicPanel.SetMMdeviceID(device.ID);
+            if (device != null)
+            {
+                BasicPanel.SetMMdeviceID(device.ID);
+            }
         }
 
         private void JackButton_Click(object sender, RoutedEventArgs e)
