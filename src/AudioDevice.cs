@@ -220,17 +220,16 @@ namespace NhMainConfig
             get
             {
                 NahimicSettingsBaseControl.UseNahimicSettings();
-                ENahimicFormFactorOverride overriden_type = ENahimicFormFactorOverride.eNoOverride;
-                INahimicSettingsCOMCtrl nahimicSetting = NahimicSettingsBaseControl.s_NahimicSettings as INahimicSettingsCOMCtrl;
-                nahimicSetting.GetNahimicFormFactorOverride(this.ID, out overriden_type);
+                ENahimicFormFactorOverride overrideType = ENahimicFormFactorOverride.eNoOverride;
+                NahimicSettingsBaseControl.s_NahimicSettings.GetNahimicFormFactorOverride(this.ID, out overrideType);
                 NahimicSettingsBaseControl.ReleaseNahimicSettings();
 
-                if (overriden_type == ENahimicFormFactorOverride.eHeadphone)
+                if (overrideType == ENahimicFormFactorOverride.eHeadphone)
                 {
                     return EAudioDeviceType.Headphones;
                 }
                 
-                if (overriden_type == ENahimicFormFactorOverride.eSpeaker)
+                if (overrideType == ENahimicFormFactorOverride.eSpeaker)
                 {
                     return EAudioDeviceType.Speakers;
                 }
@@ -247,24 +246,21 @@ namespace NhMainConfig
             {
                 try
                 {
-                    ENahimicFormFactorOverride test_overriden_type = ENahimicFormFactorOverride.eNoOverride;
+                    ENahimicFormFactorOverride overrideType = ENahimicFormFactorOverride.eNoOverride;
 
                     // Any value other than Speakers or Headphones clears the override by storing
                     // eNoOverride.
                     if (value == EAudioDeviceType.Speakers)
                     {
-                        test_overriden_type = ENahimicFormFactorOverride.eSpeaker;
+                        overrideType = ENahimicFormFactorOverride.eSpeaker;
                     }
                     else if (value == EAudioDeviceType.Headphones)
                     {
-                        test_overriden_type = ENahimicFormFactorOverride.eHeadphone;
+                        overrideType = ENahimicFormFactorOverride.eHeadphone;
                     }
 
                     NahimicSettingsBaseControl.UseNahimicSettings();
-                    {
-                        INahimicSettingsCOMCtrl nahimicSetting = NahimicSettingsBaseControl.s_NahimicSettings as INahimicSettingsCOMCtrl;
-                        nahimicSetting.SetNahimicFormFactorOverride(this.ID, test_overriden_type);
-                    }
+                    NahimicSettingsBaseControl.s_NahimicSettings.SetNahimicFormFactorOverride(this.ID, overrideType);
                     NahimicSettingsBaseControl.ReleaseNahimicSettings();
 
                     // HACK : here, we want to patch the device name according to Nahimic
@@ -281,9 +277,9 @@ namespace NhMainConfig
 
         private void UpdateDeviceNameWithNahimicType()
         {
-            AudioDeviceManagerLib.AudioDeviceManagerCOM pSettings = new AudioDeviceManagerLib.AudioDeviceManagerCOMClass();
+            AudioDeviceManagerLib.AudioDeviceManagerCOM audioDeviceManager = new AudioDeviceManagerLib.AudioDeviceManagerCOMClass();
             // The description is keyed by the current NahimicType value, cast to UInt32.
-            pSettings.SetDeviceDescription(ID, (UInt32)NahimicType);
+            audioDeviceManager.SetDeviceDescription(ID, (UInt32)NahimicType);
 
             // Update device name information : OS cache is not up to date => notify and update settings after having retrieved the new name from a fresh enumerator
             try {
@@ -331,9 +327,7 @@ namespace NhMainConfig
             get
             {
                 // Impedance control needs an active endpoint whose effective type is Headphones.
-                bool test_supported_impedance_changer = this.State == NAudio.CoreAudioApi.DeviceState.Active && this.NahimicType == EAudioDeviceType.Headphones;
-
-                return test_supported_impedance_changer;
+                return this.State == NAudio.CoreAudioApi.DeviceState.Active && this.NahimicType == EAudioDeviceType.Headphones;
             }
         }
 
@@ -384,9 +378,7 @@ namespace NhMainConfig
         {
             get
             {
-                bool isMux = (Type == EAudioDeviceType.LineLevel || Type == EAudioDeviceType.Microphone);
-                
-                return isMux;
+                return Type == EAudioDeviceType.LineLevel || Type == EAudioDeviceType.Microphone;
             }
         }
 
@@ -412,9 +404,7 @@ namespace NhMainConfig
                 {
                     // Unboxes the raw form factor and casts it straight to EAudioDeviceType, so
                     // the enum values must match the numeric form factor values.
-                    UInt32 vv = (UInt32)(formFactorPropertyValue.Value);
-                    EAudioDeviceType def = (EAudioDeviceType)vv;
-                    return def;
+                    return (EAudioDeviceType)(UInt32)formFactorPropertyValue.Value;
                 }
                 else
                 {
@@ -561,11 +551,11 @@ namespace NhMainConfig
             // Get filter name
             try
             {
-                NAudio.CoreAudioApi.PropertyStoreProperty formFilterIdPropertyValue = _mmDevice.Properties[CustomPropertyKeys.PKEY_AudioEngine_FilterName];
+                NAudio.CoreAudioApi.PropertyStoreProperty filterNamePropertyValue = _mmDevice.Properties[CustomPropertyKeys.PKEY_AudioEngine_FilterName];
 
-                if (formFilterIdPropertyValue != null)
+                if (filterNamePropertyValue != null)
                 {
-                    _filterName = (string)(formFilterIdPropertyValue.Value);
+                    _filterName = (string)(filterNamePropertyValue.Value);
 
                     if (_filterName != null)
                     {
@@ -634,14 +624,14 @@ namespace NhMainConfig
 
         private void InitSupportedFormat()
         {
-            AudioDeviceManagerCOM adm = new AudioDeviceManagerCOMClass();
+            AudioDeviceManagerCOM audioDeviceManager = new AudioDeviceManagerCOMClass();
             try
             {
                 // Created before the AudioClient access, so a failure later in this method leaves
                 // an empty list rather than null.
                 _supportedAudioFormat = new List<WaveFormatExtensible>();
 
-                AudioClient audClt = _mmDevice.AudioClient;
+                AudioClient audioClient = _mmDevice.AudioClient;
 
                 bool supported = false;
                 foreach (WaveFormatExtensible wfx in KNOWN_AUDIO_FORMAT)
@@ -656,7 +646,7 @@ namespace NhMainConfig
                     {
                         // Each candidate is checked on its own, and one that throws is treated as
                         // unsupported without stopping the loop.
-                        adm.IsMixerAudioFormatSupported(_id, ref nativeStruct, out supported);
+                        audioDeviceManager.IsMixerAudioFormatSupported(_id, ref nativeStruct, out supported);
                         if (supported)
                         {
                             _supportedAudioFormat.Add(wfx);
@@ -713,9 +703,9 @@ namespace NhMainConfig
             }
 
             try {
-                AudioDevice d = (AudioDevice)obj;
+                AudioDevice device = (AudioDevice)obj;
 
-                return ID == (obj as AudioDevice).ID;
+                return ID == device.ID;
             }
             catch
             {
