@@ -46,9 +46,9 @@ namespace NhMainConfig
 		}
 		private void ReverbListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
-			Reverb grid = (Reverb)ReverbListBox.SelectedItem;
-			if (grid != null)
-				grid.Load();
+			Reverb reverb = (Reverb)ReverbListBox.SelectedItem;
+			if (reverb != null)
+				reverb.Load();
 		}
 
 		public void SetMMdeviceID(string MMDeviceID)

@@ -23,22 +23,22 @@ namespace NhMainConfig
         {
             this.InitializeComponent();
 
-            bool B1 = false;
-            bool B2 = false;
+            bool beamFormingEnabled = false;
+            bool encEnabled = false;
 
             NahimicSettingsBaseControl.UseNahimicSettings();
-            NahimicSettingsBaseControl.s_NahimicSettings.GetBoolSetting(ENahimicSetting.BeamFormingModeEnable, out B1);
-            NahimicSettingsBaseControl.s_NahimicSettings.GetBoolSetting(ENahimicSetting.BeamFormingModeENC, out B2);
+            NahimicSettingsBaseControl.s_NahimicSettings.GetBoolSetting(ENahimicSetting.BeamFormingModeEnable, out beamFormingEnabled);
+            NahimicSettingsBaseControl.s_NahimicSettings.GetBoolSetting(ENahimicSetting.BeamFormingModeENC, out encEnabled);
             NahimicSettingsBaseControl.ReleaseNahimicSettings();
 
             // Setting IsChecked fires the Checked handler, which writes both flags back to the
             // store. When both flags are true, ENC is checked last and its write wins.
-            if (B1 == true)
+            if (beamFormingEnabled == true)
             {
                 this.BeamFormRadioButton.IsChecked = true;
             }
 
-            if (B2 == true)
+            if (encEnabled == true)
             {
                 this.ENCRadioButton.IsChecked = true;
             }

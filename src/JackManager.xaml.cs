@@ -25,10 +25,10 @@ namespace NhMainConfig
     {
         private string _name;
         private uint _channelMask;
-        public AudioJackDevice(string name, uint channelmask, bool _bIsHeadphone)
+        public AudioJackDevice(string name, uint channelMask, bool isHeadphone)
         {
             _name = name;
-            _channelMask = channelmask;
+            _channelMask = channelMask;
 
         }
 
@@ -78,14 +78,14 @@ namespace NhMainConfig
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            AudioDeviceManagerCOM _audioDeviceManagerCOM = new AudioDeviceManagerCOM();
+            AudioDeviceManagerCOM audioDeviceManagerCOM = new AudioDeviceManagerCOM();
             // Jack info must be refreshed before it is read, and released once the description has
             // been copied out.
-            _audioDeviceManagerCOM.UpdateWinJackInfo();
+            audioDeviceManagerCOM.UpdateWinJackInfo();
 
             KSJACK_DESCRIPTION jackDescription;
 
-            _audioDeviceManagerCOM.GetWinJackInfo(_jackId, out jackDescription);
+            audioDeviceManagerCOM.GetWinJackInfo(_jackId, out jackDescription);
             // The jack's own channel mapping decides which low/high pair of store settings holds
             // its choice.
             switch (jackDescription.ChannelMapping)
@@ -108,7 +108,7 @@ namespace NhMainConfig
                     break;
             }
 
-            _audioDeviceManagerCOM.UninitializeWinJackInfo();
+            audioDeviceManagerCOM.UninitializeWinJackInfo();
 
 
             Color jackColor;
@@ -191,9 +191,9 @@ namespace NhMainConfig
             if (color.IsKnownColor && (color.ToKnownColor() == knownColor))
                 return true;
 
-            float num1 = System.Math.Abs(namedColor.GetHue() - color.GetHue());
+            float hueDifference = System.Math.Abs(namedColor.GetHue() - color.GetHue());
 
-            if (num1 < 25)
+            if (hueDifference < 25)
                 return true;
 
             return false;
