@@ -47,14 +47,14 @@ namespace NhMainConfig
         {
             NahimicSettingsBaseControl.UseNahimicSettings();
 
-            NahimicSettingsBaseControl.s_NahimicSettings.SetFloatSetting(ENahimicSetting.OutputMixcerLChannel, (float)0.0);
-            NahimicSettingsBaseControl.s_NahimicSettings.SetFloatSetting(ENahimicSetting.OutputMixcerLSChannel, (float)0.0);
-            NahimicSettingsBaseControl.s_NahimicSettings.SetFloatSetting(ENahimicSetting.OutputMixcerRChannel, (float)0.0);
-            NahimicSettingsBaseControl.s_NahimicSettings.SetFloatSetting(ENahimicSetting.OutputMixcerRLChannel, (float)0.0);
-            NahimicSettingsBaseControl.s_NahimicSettings.SetFloatSetting(ENahimicSetting.OutputMixcerRRChannel, (float)0.0);
-            NahimicSettingsBaseControl.s_NahimicSettings.SetFloatSetting(ENahimicSetting.OutputMixcerRSChannel, (float)0.0);
-            NahimicSettingsBaseControl.s_NahimicSettings.SetFloatSetting(ENahimicSetting.OutputMixcerSSChannel, (float)0.0);
-            NahimicSettingsBaseControl.s_NahimicSettings.SetFloatSetting(ENahimicSetting.OutputMixcerSWChannel, (float)0.0);
+            NahimicSettingsBaseControl.s_NahimicSettings.SetFloatSetting(ENahimicSetting.OutputMixcerLChannel, 0.0f);
+            NahimicSettingsBaseControl.s_NahimicSettings.SetFloatSetting(ENahimicSetting.OutputMixcerLSChannel, 0.0f);
+            NahimicSettingsBaseControl.s_NahimicSettings.SetFloatSetting(ENahimicSetting.OutputMixcerRChannel, 0.0f);
+            NahimicSettingsBaseControl.s_NahimicSettings.SetFloatSetting(ENahimicSetting.OutputMixcerRLChannel, 0.0f);
+            NahimicSettingsBaseControl.s_NahimicSettings.SetFloatSetting(ENahimicSetting.OutputMixcerRRChannel, 0.0f);
+            NahimicSettingsBaseControl.s_NahimicSettings.SetFloatSetting(ENahimicSetting.OutputMixcerRSChannel, 0.0f);
+            NahimicSettingsBaseControl.s_NahimicSettings.SetFloatSetting(ENahimicSetting.OutputMixcerSSChannel, 0.0f);
+            NahimicSettingsBaseControl.s_NahimicSettings.SetFloatSetting(ENahimicSetting.OutputMixcerSWChannel, 0.0f);
 
             NahimicSettingsBaseControl.ReleaseNahimicSettings();
 
